@@ -176,7 +176,7 @@ namespace Evvavo.Video
                             context.InteractHand.GetComponentInChildren<IPointableRaycaster>();
                     }
 
-                    hit = _leftRaycaster.NearObjectRaycastHit?.point;
+                    hit = _leftRaycaster?.NearObjectRaycastHit?.point;
                 }
                 else if (context.Hand == ControllerHand.Right)
                 {

@@ -92,12 +92,11 @@ namespace Unity.Netcode
                 }
             }
 
+            server.OnNetworkSpawn();
             foreach (var client in clients)
             {
                 client.OnNetworkSpawn();
             }
-
-            server.OnNetworkSpawn();
         }
 
         public static void Despawn(NetworkBehaviour server)

@@ -155,6 +155,8 @@ namespace Evvavo.Video.Tests
             var standardError = Console.Error;
             Console.SetError(errors);
             video.Timeline.OnPointerClick(null);
+            left.transform.position = new Vector3(-150, 0, -5);
+            video.Timeline.OnPointerClick(new PointerInteractionContext { Hand = ControllerHand.Left, InteractHand = left });
             Console.SetError(standardError);
             Assert.Contains("Interaction context is null", errors.ToString());
             Assert.Equal(5400, video.Video.CurrentTime, 3);
@@ -210,7 +212,9 @@ namespace Evvavo.Video.Tests
         {
             var server = new VideoObject(90);
             var client = new VideoObject(90);
+            server.Video.VolumeSetter = 0.25f;
             NetworkManager.Spawn(server.Network, client.Network);
+            Assert.Equal(0.25f, client.Video.Volume);
             server.Video.LoadVideo();
             server.Video.PlayAction();
             VideoObject.Frames(50, server, client);

@@ -39,6 +39,12 @@ namespace Evvavo.Types.EvvavoVideo_d5793fbcf1404f45bdcd1c7b228be325
                 VolumeSetter.OnValueChanged += OnVolumeSetterChanged;
                 SetLoopBehaviour.OnValueChanged += OnSetLoopBehaviourChanged;
                 MuteSetter.OnValueChanged += OnMuteChanged;
+
+                _targetBehaviour.ScaleSetter = ScaleSetter.Value;
+                _targetBehaviour.SpeedSetter = SpeedSetter.Value;
+                _targetBehaviour.VolumeSetter = VolumeSetter.Value;
+                _targetBehaviour.SetLoopBehaviour = SetLoopBehaviour.Value;
+                _targetBehaviour.IsMuted = MuteSetter.Value;
             }
         }
 

@@ -189,16 +189,16 @@ namespace Evvavo.Video
                     hit = _rightRaycaster?.NearObjectRaycastHit?.point;
                 }
 
+                clicked = true;
+
                 if (!hit.HasValue)
                 {
-                    CheckCollisionWithPointerVR(context.InteractHand.transform, out percentage);
+                    clicked = CheckCollisionWithPointerVR(context.InteractHand.transform, out percentage);
                 }
                 else
                 {
                     percentage = GetPercentageByPosition(hit.Value);
                 }
-
-                clicked = true;
             }
 
             if (clicked)

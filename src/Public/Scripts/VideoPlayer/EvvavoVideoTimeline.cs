@@ -189,8 +189,6 @@ namespace Evvavo.Video
                     hit = _rightRaycaster?.NearObjectRaycastHit?.point;
                 }
 
-                clicked = true;
-
                 if (!hit.HasValue)
                 {
                     clicked = CheckCollisionWithPointerVR(context.InteractHand.transform, out percentage);
@@ -198,6 +196,7 @@ namespace Evvavo.Video
                 else
                 {
                     percentage = GetPercentageByPosition(hit.Value);
+                    clicked = true;
                 }
             }
 

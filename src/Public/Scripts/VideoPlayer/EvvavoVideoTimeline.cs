@@ -53,8 +53,7 @@ namespace Evvavo.Video
         private void SetPercentage(float percentage)
         {
             _slider.value = percentage;
-            float miliseconds = (float)EvvavoVideoBase.Length * percentage;
-            EvvavoVideoBase.SeekTime = miliseconds;
+            EvvavoVideoBase.SeekTime = (float)EvvavoVideoBase.Length * percentage;
             Clicked?.Invoke();
         }
 
@@ -73,10 +72,9 @@ namespace Evvavo.Video
 
             _slider.value = percentage;
 
-            double d = EvvavoVideoBase.Length;
             TimeSpan ts = TimeSpan.FromSeconds(EvvavoVideoBase.CurrentTime);
             TimeSpan totalTime = TimeSpan.FromSeconds(EvvavoVideoBase.Length);
-            if (d >= 3600)
+            if (EvvavoVideoBase.Length >= 3600)
             {
                 _timeLabel.text = $"{ts:hh\\:mm\\:ss}/{totalTime:hh\\:mm\\:ss}";
             }
